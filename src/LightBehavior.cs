@@ -58,7 +58,7 @@ public class LightBehavior : MonoBehaviour
 
         yield return new WaitForSeconds(Random.Range(.1f, .2f));
 
-        StartCoroutine(FlickerUpdate());
+        LightRoutine = StartCoroutine(FlickerUpdate());
     }
 
     /// <summary>
@@ -74,6 +74,6 @@ public class LightBehavior : MonoBehaviour
 
         yield return new WaitForSeconds(.2f);
 
-        StartCoroutine(BlinkUpdate());
+        LightRoutine = StartCoroutine(BlinkUpdate());
     }
 }
