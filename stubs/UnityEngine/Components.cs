@@ -69,8 +69,7 @@ namespace UnityEngine
             float distance = toTarget.magnitude;
             if (distance > 0f)
             {
-                const float Deg = 180f / MathF.PI;
-                rotation = Quaternion.Euler(-MathF.Asin(toTarget.y / distance) * Deg, MathF.Atan2(toTarget.x, toTarget.z) * Deg, 0f);
+                rotation = Quaternion.Euler(-MathF.Asin(toTarget.y / distance) * Quaternion.Deg, MathF.Atan2(toTarget.x, toTarget.z) * Quaternion.Deg, 0f);
             }
         }
     }

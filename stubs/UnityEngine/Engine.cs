@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        private const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        internal const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         internal static List<GameObject> objects = new List<GameObject>();
         internal static List<Coroutine> coroutines = new List<Coroutine>();
         private static List<(MonoBehaviour target, string method, float at)> invokes = new List<(MonoBehaviour, string, float)>();
@@ -119,7 +119,8 @@ namespace UnityEngine
             var now = new HashSet<(Collider, Collider)>();
             foreach (Collider trigger in colliders.Where(c => c.isTrigger))
             {
-                foreach (Collider other in colliders.Where(c => Body(c) != Body(trigger) && Overlap(c, trigger)))
+                Rigidbody triggerBody = Body(trigger);
+                foreach (Collider other in colliders.Where(c => Body(c) != triggerBody && Overlap(c, trigger)))
                 {
                     now.Add((trigger, other));
                     Tell(trigger, other, touching.Contains((trigger, other)) ? "OnTriggerStay" : "OnTriggerEnter");
@@ -191,7 +192,7 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component, new()
         {
             var component = new T { gameObject = this };
-            foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            foreach (FieldInfo field in typeof(T).GetFields(Engine.AnyInstance))
             {
                 if (field.FieldType == typeof(UnityEvent) && field.GetValue(component) == null)
                 {

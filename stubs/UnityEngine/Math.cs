@@ -45,7 +45,7 @@ namespace UnityEngine
 
     public struct Quaternion
     {
-        private const float Deg = 180f / MathF.PI;
+        internal const float Deg = 180f / MathF.PI;
         internal System.Numerics.Quaternion q;
 
         private Quaternion(System.Numerics.Quaternion q)
