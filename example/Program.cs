@@ -36,7 +36,7 @@ public static class Program
         moonColor.newMat = new Material { name = "RedMoon" };
 
         PlayerSpeed speed = new GameObject("PlayerSpeed").AddComponent<PlayerSpeed>();
-        Volume("PlayerSpeed.ChangeSpeed(480)", new Vector3(0, 1, 3), new Vector3(4, 4, 1), () => speed.ChangeSpeed(480));
+        Volume("PlayerSpeed.ChangeSpeed(3.5)", new Vector3(0, 1, 3), new Vector3(4, 4, 1), () => speed.ChangeSpeed(3.5f));
         Volume("LightBehavior.SetType(Blinking)", new Vector3(0, 1, 4), new Vector3(4, 4, 1), () => lamps[1].GetComponent<LightBehavior>().SetType(LightBehavior.LightTypes.Blinking));
         GameObject hintZone = Make("CameraHint", null, new Vector3(0, 1, 7));
         Box(hintZone, new Vector3(4, 4, 4), true);
@@ -126,7 +126,7 @@ public static class Program
         GameObject playerCamera = Make("PlayerCamera", pitch, position + new Vector3(0, 1.5f, -5));
         playerCamera.tag = "MainCamera";
         TPCC controller = root.AddComponent<TPCC>();
-        controller.MoveSpeed = 360;
+        controller.MoveSpeed = 2.5f;
         controller.PlayerCamera = playerCamera.AddComponent<Camera>();
         controller.PlayerModelRootTransform = Make("Model", root.transform, position).transform;
         GameObject feet = Make("Feet", root.transform, position - new Vector3(0, 1, 0));

@@ -39,8 +39,7 @@ public class PlayerFollowPath : MonoBehaviour
         }
 
         desiredRotation = cameraRotateTransform.localEulerAngles.y;
-        // Sets the application-wide frame rate target, which matters because the walk velocity
-        // below scales with deltaTime.
+        // Sets the application-wide frame rate target.
         Application.targetFrameRate = 144;
     }
 
@@ -153,6 +152,7 @@ public class PlayerFollowPath : MonoBehaviour
     private void PlayerMove()
     {
         Vector3 inputDirection = Vector3.zero;
+        int startGoTo = currentGoTo;
 
         // Both forward keys advance. If forward and back are held together, back wins because it
         // is evaluated second.
@@ -188,11 +188,11 @@ public class PlayerFollowPath : MonoBehaviour
 
         // With no key held, the direction is zero and horizontal velocity becomes zero. Vertical
         // velocity is kept so gravity still applies.
-        inputDirection = speed * Time.deltaTime * inputDirection.normalized;
+        inputDirection = speed * inputDirection.normalized;
         playerRB.velocity = new Vector3(inputDirection.x, playerRB.velocity.y, inputDirection.z);
         playerRB.angularVelocity = Vector3.zero;
 
-        if (Vector3.Distance(playerTransform.position, goingToTransform.position) < .05f)
+        if (currentGoTo == startGoTo && Vector3.Distance(playerTransform.position, goingToTransform.position) < .05f)
         {
             // Arrival steps the index in the direction of travel: the forward target is the
             // current waypoint, the backward target is the previous one.

@@ -70,7 +70,7 @@ public class TPCC : MonoBehaviour
         direction.y = 0;
 
         // The same form as PlayerFollowPath's walk: vertical velocity is kept.
-        direction = MoveSpeed * Time.deltaTime * direction.normalized;
+        direction = MoveSpeed * direction.normalized;
         body.velocity = new Vector3(direction.x, body.velocity.y, direction.z);
         if (direction.magnitude > 0)
         {

@@ -31,7 +31,7 @@ public class PlayerTests
         Input.Axes.Clear();
         Input.Held.Add(KeyCode.W);
         Engine.Step();
-        Assert.Equal(-360 / 60f, body.velocity.z, 3);
+        Assert.Equal(-2.5f, body.velocity.z, 3);
         Assert.Equal(0, body.velocity.x, 3);
         player.MovementControl = false;
         body.velocity = new Vector3(1, 2, 3);
@@ -44,11 +44,11 @@ public class PlayerTests
     {
         TPCC player = Program.Player(new Vector3(0, 1, 0));
         PlayerSpeed speed = new GameObject("Speed").AddComponent<PlayerSpeed>();
-        Program.Volume("Faster", new Vector3(0, 1, 2), new Vector3(2, 2, 1), () => speed.ChangeSpeed(720));
+        Program.Volume("Faster", new Vector3(0, 1, 2), new Vector3(2, 2, 1), () => speed.ChangeSpeed(5));
         Input.Held.Add(KeyCode.W);
         Engine.Run(1f);
-        Assert.Equal(720, player.MoveSpeed);
-        Assert.Equal(12, player.GetComponent<Rigidbody>().velocity.z, 3);
+        Assert.Equal(5, player.MoveSpeed);
+        Assert.Equal(5, player.GetComponent<Rigidbody>().velocity.z, 3);
     }
 
     [Fact]
@@ -81,6 +81,8 @@ public class PlayerTests
     {
         TPCC player = Program.Player(new Vector3(0, 1, 0));
         Rigidbody body = player.GetComponent<Rigidbody>();
+        // A step of 1/16 lands within 0.01 of the first waypoint.
+        player.MoveSpeed = 4.5f;
         PlayerFollowPath path = Program.FollowPath(Program.FollowCamera("PathCamera"), Vector3.zero, new Vector3(0, 1, 1), new Vector3(1, 1, 2));
         Program.Volume("Start", new Vector3(0, 1, 0), new Vector3(1, 1, 1), path.StartFollow);
 
@@ -95,7 +97,7 @@ public class PlayerTests
         Input.Held.Clear();
         Input.Held.Add(KeyCode.W);
         Engine.Step();
-        Assert.Equal(2 * 360 / 144f, body.velocity.magnitude, 3);
+        Assert.Equal(9, body.velocity.magnitude, 3);
         Engine.Run(3f);
         Assert.Equal(1, player.transform.position.x, 1);
         Assert.True(player.MovementControl);
