@@ -69,7 +69,7 @@ public class Boat : MonoBehaviour
         // the player camera.
         if (aboutToStartRiding || riding || endingRide)
         {
-            CameraPostion();
+            CameraPosition();
         }
 
         if (!riding)
@@ -84,7 +84,7 @@ public class Boat : MonoBehaviour
         UpdateRotation();
     }
 
-    private void CameraPostion()
+    private void CameraPosition()
     {
         followCamera.transform.position = Vector3.MoveTowards(followCamera.transform.position, currentCameraTransform.position, CameraInterpolateSpeed * Time.deltaTime);
         followCamera.transform.LookAt(playerTransform);

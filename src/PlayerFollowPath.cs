@@ -99,7 +99,7 @@ public class PlayerFollowPath : MonoBehaviour
             return;
         }
 
-        CameraPostion();
+        CameraPosition();
         PlayerMove();
     }
 
@@ -119,7 +119,7 @@ public class PlayerFollowPath : MonoBehaviour
         CameraFollow();
     }
 
-    private void CameraPostion()
+    private void CameraPosition()
     {
         FollowCamera.transform.position = Vector3.MoveTowards(FollowCamera.transform.position, cameraOffsetTransform.position, CameraInterpolateSpeed * Time.deltaTime);
     }
