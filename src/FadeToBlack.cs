@@ -56,10 +56,10 @@ public class FadeToBlack : MonoBehaviour
 
     public void Fade(float delay = 0f)
     {
-        StartCoroutine(FadeToB(delay));
+        StartCoroutine(FadeRoutine(delay));
     }
 
-    IEnumerator FadeToB(float delay)
+    IEnumerator FadeRoutine(float delay)
     {
         yield return new WaitForSeconds(delay);
         // Stops at 0.9 alpha and then sets it fully opaque.
@@ -74,10 +74,10 @@ public class FadeToBlack : MonoBehaviour
 
     public void UnFade()
     {
-        StartCoroutine(FadeToW());
+        StartCoroutine(UnFadeRoutine());
     }
 
-    IEnumerator FadeToW()
+    IEnumerator UnFadeRoutine()
     {
         while (image.color.a > .1f)
         {
