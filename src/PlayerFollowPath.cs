@@ -129,10 +129,10 @@ public class PlayerFollowPath : MonoBehaviour
         desiredRotation = angle;
     }
 
-    public void MoveCamera(float newY)
+    public void MoveCamera(float deltaY)
     {
         // Adds to the current height, so repeated calls accumulate.
-        cameraOffsetTransform.position = new Vector3(cameraOffsetTransform.position.x,cameraOffsetTransform.position.y + newY,cameraOffsetTransform.position.z);
+        cameraOffsetTransform.position = new Vector3(cameraOffsetTransform.position.x,cameraOffsetTransform.position.y + deltaY,cameraOffsetTransform.position.z);
     }
 
     private void CameraFollow()
